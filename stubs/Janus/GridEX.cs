@@ -153,18 +153,5 @@ namespace Janus.Windows.GridEX
 				return true;
 			}
 		}
-
-		protected override bool ProcessKeyPreview(ref Message m)
-		{
-			try
-			{
-				return base.ProcessKeyPreview(ref m);
-			}
-			catch (Exception ex)
-			{
-				MessageBox.Show(ex.Message);
-				return true;
-			}
-		}
 	}
 }

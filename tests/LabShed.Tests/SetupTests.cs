@@ -13,7 +13,7 @@ using Xunit;
 /// </summary>
 public class SetupTests
 {
-	public static void Main(string[] args)
+	static void Main(string[] args)
 	{
 		if (args.Length > 0)
 		{
