@@ -226,6 +226,7 @@ namespace LabShed
 			catch(Exception ex)
 			{
 				string s=ex.Message;
+				MessageBox.Show(s);
 			}
 			finally
 			{

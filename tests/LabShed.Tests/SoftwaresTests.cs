@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using LabShed;
 using Microsoft.Win32;
@@ -135,6 +136,26 @@ public class SoftwaresTests : IDisposable
 		Application.DoEvents();
 		Assert.Equal("1 Word;", Stored());
 		Assert.Equal("1 Word;", Listed());
+	}
+
+	[Fact]
+	public void TellsWhenAnEditIsNotSaved()
+	{
+		Execute("UPDATE tblSoftware SET SoftwareName = 'Excel 2016' WHERE SoftwareId = 2");
+		string told = null;
+		Timer timer = new Timer();
+		timer.Tick += delegate
+		{
+			Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(open => open.GetType().Name == "MessageBoxForm");
+			if (box == null)
+				return;
+			told = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+			box.Close();
+		};
+		timer.Start();
+		Edit(1, "Excel 2019");
+		timer.Dispose();
+		Assert.StartsWith("Concurrency violation", told);
 	}
 
 	[Fact]
