@@ -69,6 +69,7 @@ namespace LabShed
 			catch(Exception ex)
 			{
 				string s=ex.Message;
+				MessageBox.Show(s);
 			}
 			finally
 			{
