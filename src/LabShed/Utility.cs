@@ -146,7 +146,12 @@ namespace LabShed
 
 		public static string GenerateSQLDB(string server,string user,String password)
 		{
-			System.Data.SqlClient.SqlConnection conn=new System.Data.SqlClient.SqlConnection(string.Format("Server={0};User Id={1};Password={2};Initial Catalog=Master",server,user,password));
+			System.Data.SqlClient.SqlConnectionStringBuilder builder=new System.Data.SqlClient.SqlConnectionStringBuilder();
+			builder.DataSource=server;
+			builder.UserID=user;
+			builder.Password=password;
+			builder.InitialCatalog="Master";
+			System.Data.SqlClient.SqlConnection conn=new System.Data.SqlClient.SqlConnection(builder.ConnectionString);
 			try
 			{
 				StreamReader sr=new StreamReader(System.Windows.Forms.Application.StartupPath + @"\sql.txt");
