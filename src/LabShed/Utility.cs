@@ -82,7 +82,7 @@ namespace LabShed
 
 		public static string GetRecurrenceInfoText(RecurrencePattern pattern)
 		{
-			string result = "" + "Occurs every ";
+			string result = "Occurs every ";
 			DateTime startTime, endTime;
 
 			switch (pattern.RecurrenceType)
@@ -188,8 +188,7 @@ namespace LabShed
 				{
 					// Errors come back as the message text instead of being thrown; callers tell
 					// success only by comparing with "Success".
-					string msg=excp.Message;
-					return msg;
+					return excp.Message;
 				}	
 				finally
 				{
@@ -198,8 +197,7 @@ namespace LabShed
 			}
 			catch(Exception excp)
 			{
-				string msg=excp.Message;
-				return msg;
+				return excp.Message;
 			}
 		}
 	}

@@ -68,8 +68,7 @@ namespace LabShed
 			}
 			catch(Exception ex)
 			{
-				string s=ex.Message;
-				MessageBox.Show(s);
+				MessageBox.Show(ex.Message);
 			}
 			finally
 			{
@@ -226,8 +225,7 @@ namespace LabShed
 			}
 			catch(Exception ex)
 			{
-				string s=ex.Message;
-				MessageBox.Show(s);
+				MessageBox.Show(ex.Message);
 			}
 			finally
 			{
