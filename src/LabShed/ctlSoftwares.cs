@@ -270,11 +270,7 @@ namespace LabShed
 				return;
 			if(e.Row["SoftwareName"]==System.DBNull.Value || e.Row["SoftwareName"].ToString().Trim()==string.Empty)
 				throw new Exception("Invalid or missing software name");
-			string s=string.Empty;
-			if(e.Action == System.Data.DataRowAction.Add)
-				s = e.Row["SoftwareName"].ToString();
-			else
-				s=e.Row["SoftwareName"].ToString();
+			string s=e.Row["SoftwareName"].ToString();
 			string err="A software title named {"+s + "} already exists.\r\nPlease enter another name for the software title.";
 			if(e.Action == System.Data.DataRowAction.Add)
 			{
