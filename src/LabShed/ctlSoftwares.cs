@@ -237,20 +237,18 @@ namespace LabShed
 		{
 			if(OleCon.State==ConnectionState.Closed)
 				OleCon.Open();
-			// This local command shadows the field of the same name; the adapter's select command
-			// is unaffected.
-			System.Data.OleDb.OleDbCommand oleDbSelectCommand1=OleCon.CreateCommand();
-			oleDbSelectCommand1.CommandText  = "SELECT tlbAppointmentSoftware.AppointmentId ";
-			oleDbSelectCommand1.CommandText += "FROM tlbAppointmentSoftware INNER JOIN ";
-			oleDbSelectCommand1.CommandText += "tblAppointments ON tlbAppointmentSoftware.AppointmentId = tblAppointments.AppointmentID ";
+			System.Data.OleDb.OleDbCommand usageCommand=OleCon.CreateCommand();
+			usageCommand.CommandText  = "SELECT tlbAppointmentSoftware.AppointmentId ";
+			usageCommand.CommandText += "FROM tlbAppointmentSoftware INNER JOIN ";
+			usageCommand.CommandText += "tblAppointments ON tlbAppointmentSoftware.AppointmentId = tblAppointments.AppointmentID ";
 			// OleDb parameters bind by position, so the EndDate parameter must be added before
 			// SoftwareId.
-			oleDbSelectCommand1.CommandText += "WHERE EndDate>=? AND tlbAppointmentSoftware.SoftwareId=?";
-			oleDbSelectCommand1.Parameters.Add("EndDate", System.Data.OleDb.OleDbType.Date).Value = DateTime.Now;
+			usageCommand.CommandText += "WHERE EndDate>=? AND tlbAppointmentSoftware.SoftwareId=?";
+			usageCommand.Parameters.Add("EndDate", System.Data.OleDb.OleDbType.Date).Value = DateTime.Now;
 			// The Original version is read because a row being deleted has no Current version.
-			oleDbSelectCommand1.Parameters.Add("SoftwareId", System.Data.OleDb.OleDbType.Integer).Value = e.Row["SoftwareId",System.Data.DataRowVersion.Original];
-			oleDbSelectCommand1.CommandType =CommandType.Text ;
-			object obj =oleDbSelectCommand1.ExecuteScalar();
+			usageCommand.Parameters.Add("SoftwareId", System.Data.OleDb.OleDbType.Integer).Value = e.Row["SoftwareId",System.Data.DataRowVersion.Original];
+			usageCommand.CommandType =CommandType.Text ;
+			object obj =usageCommand.ExecuteScalar();
 			OleCon.Close();
 			// Throwing here cancels the delete when any booking ending now or later uses the
 			// title.
