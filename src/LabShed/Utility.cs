@@ -165,8 +165,8 @@ namespace LabShed
 				dbcreate+="IF NOT EXISTS (SELECT name FROM master.dbo.sysdatabases WHERE name = N'LabSched')\r\n";
 				dbcreate+="BEGIN\r\n";
 				dbcreate+="CREATE DATABASE [LabSched]";
-				// The CREATE line has no line break before END, so this text begins with a space
-				// to keep the two keywords apart.
+				// The CREATE line has no line break before END; the closing bracket of [LabSched]
+				// keeps the two keywords apart.
 				dbcreate+="END ";
 
 				conn.Open();
